@@ -53,6 +53,8 @@ public static class Scene
         Directory.CreateDirectory(Cdn);
         Application.persistentDataPath = Data;
         GameConfig.isTestMember = false;
+        GameConfig.BUGLY_INITED = false;
+        BuglyAgent.RegisterLogCallback(null);
         File.WriteAllText(ms_strVersionFile, ms_strVersion);
         Zip(Application.dataPath, "assets/android/", "maingame.data", "ui.txt", "sound.txt");
     }

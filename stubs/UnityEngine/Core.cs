@@ -110,8 +110,10 @@ namespace UnityEngine
             {
                 return ReplaceTransform();
             }
-            Component comp = (Component)Activator.CreateInstance(type, true);
+            // The object is attached before its constructor runs, as the engine's native side is.
+            Component comp = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             comp.gameObject = this;
+            type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(comp, null);
             m_listComp.Add(comp);
             Host.AwakeTree(this);
             return comp;

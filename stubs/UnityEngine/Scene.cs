@@ -72,7 +72,7 @@ namespace UnityEngine
     {
         internal static List<Shader> ms_listAll = new List<Shader>();
 
-        // A shader exists once the host has created it.
+        // A shader exists once the host has created it; Find gives the last one of that name.
         public Shader(string name)
         {
             this.name = name;
@@ -81,7 +81,7 @@ namespace UnityEngine
 
         public static Shader Find(string name)
         {
-            return ms_listAll.Find(s => s.name == name && s != null);
+            return ms_listAll.FindLast(s => s.name == name && s != null);
         }
     }
 
