@@ -23,27 +23,17 @@ namespace UnityEngine
         public float aspect = 16f / 9f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
 
-        // OpenGL convention, as Unity's: camera space looks down -z.
+        // Perspective, OpenGL convention as Unity's: camera space looks down -z.
         public Matrix4x4 projectionMatrix
         {
             get
             {
                 float n = nearClipPlane, f = farClipPlane;
                 Matrix4x4 m = Matrix4x4.zero;
-                if (orthographic)
-                {
-                    m.m00 = 1f / (orthographicSize * aspect); m.m11 = 1f / orthographicSize;
-                    m.m22 = -2f / (f - n); m.m23 = -(f + n) / (f - n); m.m33 = 1f;
-                }
-                else
-                {
-                    float t = 1f / Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
-                    m.m00 = t / aspect; m.m11 = t;
-                    m.m22 = -(f + n) / (f - n); m.m23 = -2f * f * n / (f - n); m.m32 = -1f;
-                }
+                float t = 1f / Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
+                m.m00 = t / aspect; m.m11 = t;
+                m.m22 = -(f + n) / (f - n); m.m23 = -2f * f * n / (f - n); m.m32 = -1f;
                 return m;
             }
         }
