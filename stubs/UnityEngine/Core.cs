@@ -323,7 +323,10 @@ namespace UnityEngine
             {
                 foreach (MonoBehaviour mb in cam.gameObject.GetComponents<MonoBehaviour>())
                 {
-                    Call(mb, FindMethod(mb.GetType(), "OnPostRender", 0), null);
+                    if (cam.enabled && IsLive(mb))
+                    {
+                        Call(mb, FindMethod(mb.GetType(), "OnPostRender", 0), null);
+                    }
                 }
             }
             foreach (Object obj in ms_listDestroy.ToArray())
