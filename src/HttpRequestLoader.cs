@@ -80,6 +80,8 @@ public class HttpRequestLoader : MonoBehaviour
                 return;
             }
             mTotal = response.Content.Headers.ContentLength ?? 0;
+            // 超时只限制等待：等响应头，以及每一段收不到数据的时间
+            cts.CancelAfter(mTimeout);
             using (Stream stream = await response.Content.ReadAsStreamAsync(cts.Token))
             using (MemoryStream data = new MemoryStream())
             {
@@ -89,6 +91,7 @@ public class HttpRequestLoader : MonoBehaviour
                 {
                     data.Write(buffer, 0, read);
                     Interlocked.Add(ref mReceived, read);
+                    cts.CancelAfter(mTimeout);
                 }
                 FileData = data.ToArray();
             }
@@ -105,7 +108,7 @@ public class HttpRequestLoader : MonoBehaviour
         mTask = null;
         if (task.Status != TaskStatus.RanToCompletion || statusCode != 200)
         {
-            Logger.LogWarn("下载失败[" + statusCode + "]" + CurrentUrl + (task.Exception != null ? " " + task.Exception.GetBaseException().Message : string.Empty));
+            Logger.LogWarn("下载失败[" + statusCode + "]" + CurrentUrl + (task.IsCanceled ? " 超时" : task.Exception != null ? " " + task.Exception.GetBaseException().Message : string.Empty));
             if (mOnError != null)
             {
                 mOnError();

@@ -1,5 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -9,6 +13,36 @@ using Object = UnityEngine.Object;
 public class PartsTests
 {
     static T Node<T>(Component root, string name) { return IxNodeTraveler.FindFirstNodeByName(root.transform, name).GetComponent<T>(); }
+
+    [Fact]
+    public void LoaderTimeoutBoundsSilenceNotALongTransfer()
+    {
+        Scene.Reset();
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/pack.zip";
+        Task.Run(() =>
+        {
+            using (Socket s = server.AcceptSocket())
+            {
+                s.Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\nContent-Length: 8\r\n\r\n"));
+                for (byte i = 0; i < 8; i++) { Thread.Sleep(150); s.Send(new[] { i }); }
+            }
+            using (Socket s = server.AcceptSocket()) Thread.Sleep(1500);
+        });
+        HttpRequestLoader loader = new GameObject("loader").AddComponent<HttpRequestLoader>();
+        string done = null;
+        loader.Request(url, () => done = "complete", null, () => done = "error", 500, true);
+        Scene.RunUntil(() => done != null);
+        Assert.Equal("complete", done);
+        Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7 }, loader.FileData);
+        Assert.Equal(loader.FileData, File.ReadAllBytes(Path.Combine(Scene.Data, "pack.zip")));
+        done = null;
+        loader.Request(url, () => done = "complete", null, () => done = "error", 500);
+        Scene.RunUntil(() => done != null);
+        Assert.Equal("error", done);
+        Assert.Contains("下载失败[0]" + url + " 超时", Scene.Log);
+    }
 
     [Fact]
     public void DebugConsoleShowsLoggerLinesInTheirColours()

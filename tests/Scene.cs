@@ -35,7 +35,7 @@ public static class Scene
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         ms_kCdn = new CdnServer(Path.Combine(Root, "cdn"), port);
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port, false, new[] { "127.0.0.1" });
         Application.dataPath = Path.Combine(Root, "game.apk");
     }
 
