@@ -18,30 +18,35 @@ public class PartsTests
     public void LoaderTimeoutBoundsSilenceNotALongTransfer()
     {
         Scene.Reset();
+        // A server that takes the connection and never answers. It also warms the client up.
+        TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        Task.Run(() => silent.AcceptSocket());
+        string silentUrl = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/pack.zip";
+        HttpRequestLoader loader = new GameObject("loader").AddComponent<HttpRequestLoader>();
+        string done = null;
+        loader.Request(silentUrl, () => done = "complete", null, () => done = "error", 1000);
+        Scene.RunUntil(() => done != null);
+        Assert.Equal("error", done);
+        Assert.Contains("下载失败[0]" + silentUrl + " 超时", Scene.Log);
+
         TcpListener server = new TcpListener(IPAddress.Loopback, 0);
         server.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/pack.zip";
         Task.Run(() =>
         {
             using (Socket s = server.AcceptSocket())
             {
-                s.Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\nContent-Length: 8\r\n\r\n"));
-                for (byte i = 0; i < 8; i++) { Thread.Sleep(150); s.Send(new[] { i }); }
+                s.NoDelay = true;
+                s.Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\nContent-Length: 5\r\n\r\n"));
+                for (byte i = 0; i < 5; i++) { Thread.Sleep(300); s.Send(new[] { i }); }
             }
-            using (Socket s = server.AcceptSocket()) Thread.Sleep(1500);
         });
-        HttpRequestLoader loader = new GameObject("loader").AddComponent<HttpRequestLoader>();
-        string done = null;
-        loader.Request(url, () => done = "complete", null, () => done = "error", 500, true);
-        Scene.RunUntil(() => done != null);
-        Assert.Equal("complete", done);
-        Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7 }, loader.FileData);
-        Assert.Equal(loader.FileData, File.ReadAllBytes(Path.Combine(Scene.Data, "pack.zip")));
         done = null;
-        loader.Request(url, () => done = "complete", null, () => done = "error", 500);
+        loader.Request("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/pack.zip", () => done = "complete", null, () => done = "error", 1000, true);
         Scene.RunUntil(() => done != null);
-        Assert.Equal("error", done);
-        Assert.Contains("下载失败[0]" + url + " 超时", Scene.Log);
+        Assert.True(done == "complete", Scene.Log);
+        Assert.Equal(new byte[] { 0, 1, 2, 3, 4 }, loader.FileData);
+        Assert.Equal(loader.FileData, File.ReadAllBytes(Path.Combine(Scene.Data, "pack.zip")));
     }
 
     [Fact]
