@@ -278,7 +278,7 @@ public class GameDriver : MonoBehaviour
     private bool CheckCopyAssets()
     {
         bool needUpdateProgram = CheckHasApkUpdate();
-        if (cacheProgramVersion == null || ((cacheProgramVersion!=null) && cacheProgramVersion != localResourceVersion))
+        if (cacheProgramVersion == null || ((cacheProgramVersion!=null) && cacheProgramVersion != localProgramVersion))
         {
             Logger.Log("判断是否已经拷贝了资源 cachever:" + cacheProgramVersion);
             return needUpdateProgram;
@@ -558,6 +558,7 @@ public class GameDriver : MonoBehaviour
         catch (Exception ex)
         {
             Logger.LogError("updates.txt处理出错" + ex.Message,true,false);
+            GameUI.Alert("资源更新列表处理出错[" + ex.Message + "]", "错误提示", UIAlert.OK, LoadRemoteUpdateFile, "重新尝试");
         }
     }
 
@@ -601,11 +602,13 @@ public class GameDriver : MonoBehaviour
         catch (Exception ex)
         {
             Logger.LogError("单个资源包文件处理出错[" + requestLoader.CurrentUrl + "]" + ex.Message, true, false);
+            // 交给下载器按下载失败处理：停止更新并提示重试
+            throw;
         }
     }
 
     /// <summary>
-    /// 处理单个资源包下载失败
+    /// 处理单个资源包下载或解压失败
     /// </summary>
     void OnLoadPackResError()
     {

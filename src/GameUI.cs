@@ -21,7 +21,7 @@ public class GameUI
         }
     }
 
-    public static void Alert(string msg, string title, int buttons, UIAlert.CloseHandler closeHandler, string okLabel = "确定", string cancelLabel = "取消")
+    public static void Alert(string msg, string title, int buttons, UIAlert.CloseHandler closeHandler, string okLabel = null, string cancelLabel = null)
     {
         mAlert.Alert(msg, title, buttons, closeHandler, okLabel, cancelLabel);
     }

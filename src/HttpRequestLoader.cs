@@ -123,7 +123,19 @@ public class HttpRequestLoader : MonoBehaviour
         mIndex++;
         if (mOnEachComplete != null)
         {
-            mOnEachComplete();
+            try
+            {
+                mOnEachComplete();
+            }
+            catch (Exception)
+            {
+                // 单个文件处理出错和下载失败一样：不再继续，回调onError
+                if (mOnError != null)
+                {
+                    mOnError();
+                }
+                return;
+            }
         }
         if (mIndex < mUrls.Count)
         {

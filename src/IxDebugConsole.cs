@@ -206,9 +206,10 @@ public class IxDebugConsole : MonoBehaviour
 
     /// <summary>
     /// Drops the oldest text to keep about 5000 characters. The cut moves forward to just past the
-    /// next line break, so no half line or half colour tag is left. Example: with length 5300 the
-    /// excess is 300; if the next '\n' is at 320, the first 321 characters go and 4979 remain. If
-    /// no line break follows, exactly the excess is removed.
+    /// next entry's end ("</color>\n"), so no half entry or half colour tag is left, even when a
+    /// message holds line breaks. Example: with length 5300 the excess is 300; if the next entry
+    /// ends at 320, the first 321 characters go and 4979 remain. If no entry ends after the cut
+    /// but the last, exactly the excess is removed, so the newest message stays.
     /// </summary>
     void CutTooLongString()
     {
@@ -216,10 +217,10 @@ public class IxDebugConsole : MonoBehaviour
         {
             int iCut = m_kTmpSB.Length - 5000;
             string strCut = m_kTmpSB.ToString();
-            int iFind = strCut.IndexOf("\n", iCut);
-            if (iFind != -1)
+            int iFind = strCut.IndexOf("</color>\n", iCut);
+            if (iFind != -1 && iFind + 9 < strCut.Length)
             {
-                iCut = iFind + 1;
+                iCut = iFind + 9;
             }
 
             m_kTmpSB.Remove(0, iCut);

@@ -255,6 +255,10 @@ public class IxMisc
         }
         for (int i = 0; i < arrRD.Length; ++i)
         {
+            if (arrRD[i].material == null)
+            {
+                continue;
+            }
             if (strOldShaderName == null)
             {
                 arrRD[i].material.shader = kNewShader;
@@ -421,7 +425,8 @@ public class IxMisc
     /// <summary>
     /// Makes enabled MeshRenderers that share the same shader and material name use one Material.
     /// Renderers tagged ReceiveProjectShadow get a separate key, so they never share with untagged
-    /// ones. Disabled renderers are left alone.
+    /// ones. Disabled renderers are left alone, and a duplicate that one of them uses is not
+    /// destroyed.
     /// </summary>
     public static void MegerMaterial(GameObject kRootGO)
     {
@@ -437,6 +442,14 @@ public class IxMisc
         }
         System.Text.StringBuilder kTempSb = new System.Text.StringBuilder(256, 512);
         Dictionary<string, Material> dicExistMats = new Dictionary<string, Material>();
+        HashSet<Material> setSkippedMats = new HashSet<Material>();
+        for (int i = 0; i < kRenders.Length; ++i)
+        {
+            if (kRenders[i].enabled == false)
+            {
+                setSkippedMats.UnionWith(kRenders[i].sharedMaterials);
+            }
+        }
         for (int i = 0; i < kRenders.Length; ++i)
         {
             if (kRenders[i].enabled == false)
@@ -481,7 +494,10 @@ public class IxMisc
                     {
                         // The duplicate is destroyed at the end of the frame, after its slot
                         // already points to the kept material.
-                        GameObject.Destroy(arrMats[j]);
+                        if (!setSkippedMats.Contains(arrMats[j]))
+                        {
+                            GameObject.Destroy(arrMats[j]);
+                        }
                         arrMats[j] = kExistMat;
                     }
                     else
@@ -524,6 +540,10 @@ public class IxMisc
             }
             for (int j = 0; j < arrRenders[i].materials.Length; ++j)
             {
+                if (arrRenders[i].materials[j] == null)
+                {
+                    continue;
+                }
                 Shader shader = arrRenders[i].materials[j].shader;
                 if (shader == null)
                 {
@@ -707,15 +727,14 @@ public class IxMisc
     }
 
     /// <summary>
-    /// Draws in pixel coordinates from the bottom-left. SetPass runs before SetTexture, so a
-    /// texture set here may only apply from the next pass. GL.wireframe is left at bWireframe
-    /// afterwards.
+    /// Draws in pixel coordinates from the bottom-left. The texture is set before SetPass binds
+    /// the material. GL.wireframe is left at bWireframe afterwards.
     /// </summary>
     public static void DrawTexture(Texture kTex, Rect rcTex, Color kTintColor, Material kMat, Rect rcDest, bool bWireframe = false)
     {
         GL.PushMatrix();
-        kMat.SetPass(0);
         kMat.SetTexture("_MainTex", kTex);
+        kMat.SetPass(0);
         GL.LoadPixelMatrix();
         GL.wireframe = bWireframe;
         GL.Begin(GL.QUADS);
@@ -752,14 +771,15 @@ public class IxMisc
     }
 
     /// <summary>
-    /// Mouse counts while held; touch counts only in its Began frame. The check needs an
-    /// EventSystem.current.
+    /// Mouse counts while held; touch counts only in its Began frame. With a touch, the first
+    /// touch's pointer is checked, else the mouse's. The check needs an EventSystem.current.
     /// </summary>
     public static bool IsHoldInUI()
     {
         if (Input.GetMouseButton(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
         {
-            if (EventSystem.current.IsPointerOverGameObject())
+            int iPointerId = Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1;
+            if (EventSystem.current.IsPointerOverGameObject(iPointerId))
             {
                 return true;
             }

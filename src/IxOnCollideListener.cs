@@ -45,7 +45,7 @@ public class IxOnCollideListener : MonoBehaviour
 		}
 	}
 	
-	void OnDestory()
+	void OnDestroy()
 	{
 		m_kHR = null;
 	}

@@ -56,11 +56,11 @@ public class UIAlert : MonoBehaviour
     /// <summary>
     /// 确认按钮默认文字
     /// </summary>
-    protected string mOKLabel;
+    protected string mOKLabel = "确定";
     /// <summary>
     /// 取消按钮默认文字
     /// </summary>
-    protected string mCancelLabel;
+    protected string mCancelLabel = "取消";
 
     /// <summary>
     /// close对话框后的回调
@@ -126,10 +126,10 @@ public class UIAlert : MonoBehaviour
     /// <param name="args"></param>
     /// <param name="model"></param>
     public void Alert(string msg, string title, int buttons, CloseHandler closeHandler, 
-        string okLabel = "确定", string cancelLabel = "取消", object args = null, bool model = true)
+        string okLabel = null, string cancelLabel = null, object args = null, bool model = true)
     {
-        mOkButtonText.text = okLabel;
-        mCancelButtonText.text = cancelLabel;
+        mOkButtonText.text = okLabel ?? mOKLabel;
+        mCancelButtonText.text = cancelLabel ?? mCancelLabel;
         titleText.text = title;
         contentText.text = msg;
 

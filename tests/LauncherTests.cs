@@ -131,8 +131,18 @@ public class LauncherTests
     }
 
     [Fact]
-    public void CacheOlderThanTheApkIsDeleted()
+    public void CacheOlderThanTheApkIsDeletedAndOneThisApkWroteIsKept()
     {
+        Scene.Reset();
+        Scene.VersionResource("Program=1.0.0\nResources=1.0.1\nAssets=3\nType=dev\nLogo=1\n");
+        Scene.Remote("1.0.1", "1.0.2");
+        Directory.CreateDirectory(Path.Combine(Scene.Data, "Game"));
+        File.WriteAllText(Path.Combine(Scene.Data, "Game", "version.cfg"), "Program=1.0.0\nResources=1.0.2\n");
+        Scene.Launch();
+        Scene.RunUntilLogged("HiBootstrap started");
+        Assert.DoesNotContain("正在准备游戏资源", Scene.Log);
+        Assert.Equal("Program=1.0.0\nResources=1.0.2\n", File.ReadAllText(Path.Combine(Scene.Data, "Game", "version.cfg")));
+
         Scene.Reset();
         Scene.Remote("1.0.0", "1.0.0");
         Directory.CreateDirectory(Path.Combine(Scene.Data, "Game"));
@@ -215,6 +225,25 @@ public class LauncherTests
         Packs();
         Scene.Click(Scene.Alert.okButton);
         Scene.RunUntilLogged("HiBootstrap started");
+    }
+
+    [Fact]
+    public void BrokenUpdateListOrPackStopsTheUpdateAndRetries()
+    {
+        Scene.Reset();
+        Scene.Remote("1.0.0", "1.0.2");
+        File.WriteAllText(Path.Combine(Scene.Cdn, "updates.cfg"), "1.0.0-1.0.1\n");
+        Scene.Launch();
+        Scene.RunUntilAlert("资源更新列表处理出错");
+        Packs();
+        File.WriteAllText(Path.Combine(Scene.Cdn, "1.0.0_1.0.1.zip"), "not a zip");
+        Scene.Click(Scene.Alert.okButton);
+        Scene.RunUntilAlert("资源包更新失败");
+        Assert.False(File.Exists(Path.Combine(Scene.Data, "Game", "version.cfg")));
+        Packs();
+        Scene.Click(Scene.Alert.okButton);
+        Scene.RunUntilLogged("HiBootstrap started");
+        Assert.True(File.Exists(Path.Combine(Scene.Data, "Game", "map", "a.txt")));
     }
 
     [Fact]

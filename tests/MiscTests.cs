@@ -62,6 +62,7 @@ public class MiscTests
         GameObject root = new GameObject("root");
         Material shared = new Material(new Shader("A"));
         MeshRenderer rd = Renderer("r", shared, root);
+        Renderer("empty", null, root);
         Shader newA = new Shader("A");
         IxMisc.RefershShaderForEditor(root);
         Assert.Same(newA, shared.shader);
@@ -76,9 +77,9 @@ public class MiscTests
         Assert.Same(newA, rd.sharedMaterial.shader);
 
         new Shader("X/Transparent");
-        rd.sharedMaterials = new[] { new Material(new Shader("X/AlphaCutOff")), new Material(new Shader("Y/AlphaCutOff")) };
+        rd.sharedMaterials = new[] { null, new Material(new Shader("X/AlphaCutOff")), new Material(new Shader("Y/AlphaCutOff")) };
         IxMisc.ReplaceAllAlphaCutOffShader(root);
-        Assert.Equal("X/Transparent Y/AlphaCutOff", string.Join(" ", rd.sharedMaterials.Select(mat => mat.shader.name)));
+        Assert.Equal(" X/Transparent Y/AlphaCutOff", string.Join(" ", rd.sharedMaterials.Select(mat => mat?.shader.name)));
         Assert.Contains("Can not find shader: Y/Transparent", Scene.Log);
     }
 
@@ -115,14 +116,17 @@ public class MiscTests
         MeshRenderer shadow1 = Renderer("s1", new Material(s) { name = "m" }, merge, IxMisc.RECEIVE_PROJECT_SHADOW_TAG);
         MeshRenderer shadow2 = Renderer("s2", new Material(s) { name = "m" }, merge, IxMisc.RECEIVE_PROJECT_SHADOW_TAG);
         MeshRenderer off = Renderer("off", new Material(s) { name = "m" }, merge);
-        off.enabled = false;
+        Material dup2 = new Material(s) { name = "m" };
+        MeshRenderer m3 = Renderer("m3", dup2, merge), off2 = Renderer("off2", dup2, merge);
+        off.enabled = off2.enabled = false;
         IxMisc.MegerMaterial(merge);
         Assert.Same(m1.sharedMaterial, m2.sharedMaterial);
         Assert.Same(shadow1.sharedMaterial, shadow2.sharedMaterial);
         Assert.NotSame(m1.sharedMaterial, shadow1.sharedMaterial);
         Assert.NotSame(m1.sharedMaterial, off.sharedMaterial);
+        Assert.Same(m1.sharedMaterial, m3.sharedMaterial);
         Host.Frame(0f);
-        Assert.True(dup == null);
+        Assert.True(dup == null && off2.sharedMaterial != null);
     }
 
     [Fact]
@@ -179,7 +183,7 @@ public class MiscTests
         Texture tex = new Texture();
         Material mat = new Material(new Shader("UI"));
         IxMisc.DrawTexture(tex, new Rect(0, 0, 1, 1), new Color(1, 0, 0), mat, new Rect(10, 20, 30, 40), true);
-        Assert.Same(tex, mat.GetTexture("_MainTex"));
+        Assert.Same(tex, GL.texture);
         Assert.True(GL.mode == GL.QUADS && GL.wireframe && GL.matrixDepth == 0 && GL.color.r == 1);
         Assert.Equal(new[] { new Vector3(10, 20, 0), new Vector3(10, 60, 0), new Vector3(40, 60, 0), new Vector3(40, 20, 0) }, GL.vertices);
         Assert.Equal("0,0 0,1 1,1 1,0", string.Join(" ", GL.texCoords.Select(t => t.x + "," + t.y)));
@@ -194,9 +198,10 @@ public class MiscTests
         Input.mouseButtons[0] = true;
         Assert.True(IxMisc.IsHoldInUI());
         Input.mouseButtons[0] = false;
-        Input.touches.Add(new Touch { phase = TouchPhase.Began });
-        Assert.True(IxMisc.IsHoldInUI());
-        events.pointerOverObject = null;
+        Input.touches.Add(new Touch { fingerId = 0, phase = TouchPhase.Began });
         Assert.False(IxMisc.IsHoldInUI());
+        events.touchOverObject = events.pointerOverObject;
+        events.pointerOverObject = null;
+        Assert.True(IxMisc.IsHoldInUI());
     }
 }

@@ -18,6 +18,7 @@ namespace UnityEngine
 
     public struct Touch
     {
+        public int fingerId;
         public TouchPhase phase;
     }
 

@@ -91,7 +91,8 @@ namespace UnityEngine
             m_mapTex = new Dictionary<string, Texture>(source.m_mapTex);
         }
 
-        public bool SetPass(int pass) { return shader != null; }
+        // The pass binds the textures the material holds now.
+        public bool SetPass(int pass) { GL.texture = GetTexture("_MainTex"); return shader != null; }
         public void SetTexture(string name, Texture value) { m_mapTex[name] = value; }
         public Texture GetTexture(string name) { Texture t; m_mapTex.TryGetValue(name, out t); return t; }
     }
@@ -173,6 +174,7 @@ namespace UnityEngine
         public static int drawCount;
         public static bool pixelMatrix;
         public static Color color;
+        public static Texture texture;
         public static List<Vector3> vertices = new List<Vector3>();
         public static List<Vector2> texCoords = new List<Vector2>();
 

@@ -57,11 +57,17 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current;
 
-        // Set by the host: the object under the pointer, if any.
+        // Set by the host: the object under the mouse (pointer -1) and under the touches, if any.
         public GameObject pointerOverObject;
+        public GameObject touchOverObject;
 
         void Awake() { current = this; }
 
-        public bool IsPointerOverGameObject() { return pointerOverObject != null && pointerOverObject.activeInHierarchy; }
+        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            GameObject go = pointerId < 0 ? pointerOverObject : touchOverObject;
+            return go != null && go.activeInHierarchy;
+        }
     }
 }
