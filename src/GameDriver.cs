@@ -245,7 +245,7 @@ public class GameDriver : MonoBehaviour
 
     protected void CopyAssetsToCache()
     {
-        if (FNSdk.Instance.GetSDCardFreeSize() < (long)sdcard_freesize)
+        if (FNSdk.Instance.GetSDCardFreeSize() < sdcard_freesize)
         {
             GameUI.Alert("储存空间不足" + sdcard_freesize + "M，请释放空间后，再进行游戏！", "游戏提示", UIAlert.OK, delegate (int flag, object args)
     {
@@ -278,7 +278,7 @@ public class GameDriver : MonoBehaviour
     private bool CheckCopyAssets()
     {
         bool needUpdateProgram = CheckHasApkUpdate();
-        if (cacheProgramVersion == null || ((cacheProgramVersion!=null) && cacheProgramVersion != localProgramVersion))
+        if (cacheProgramVersion == null || cacheProgramVersion != localProgramVersion)
         {
             Logger.Log("判断是否已经拷贝了资源 cachever:" + cacheProgramVersion);
             return needUpdateProgram;
@@ -391,13 +391,13 @@ public class GameDriver : MonoBehaviour
             {
                 //通过assembly来找到脚本的入口执行。
                 Logger.Log("反射获取gamestarter");
-                Assembly ass = Assembly.Load(dllBytes);
-                if (ass == null)
+                Assembly assembly = Assembly.Load(dllBytes);
+                if (assembly == null)
                 {
                     Logger.LogError("ass is null!", true, false);
                     yield break;
                 }
-                var gameStart = ass.GetType("HiBootstrap", true);
+                var gameStart = assembly.GetType("HiBootstrap", true);
                 if (gameStart == null)
                 {
                     Logger.LogError("无法取到启动类！", true, false);
@@ -483,7 +483,7 @@ public class GameDriver : MonoBehaviour
     /// </summary>
     /// <returns>.</returns>
     /// <param name="fromVersion">客户端版本</param>
-    /// <param name="endVersion">Start version.</param>
+    /// <param name="endVersion">目标版本</param>
     private void GetDownLoadResPacks(string fromVersion, string endVersion, List<string> downloadList)
     {
         if (updateInfos != null)
@@ -515,16 +515,15 @@ public class GameDriver : MonoBehaviour
             updateInfos = new Dictionary<string, string>();
             zipSizeList = new Dictionary<string, float>();
             StringReader sr = new StringReader(Encoding.Default.GetString(requestLoader.FileData));
-            string update = string.Empty;
+            string update;
             while ((update = sr.ReadLine()) != null)
             {
-                string[] info1;
-                string[] update_liinfo = update.Split('/');
-                info1 = update_liinfo[0].Split('-');
-                if (info1.Length == 2)
+                string[] lineInfo = update.Split('/');
+                string[] versions = lineInfo[0].Split('-');
+                if (versions.Length == 2)
                 {
-                    updateInfos[info1[0]] = info1[1];
-                    zipSizeList[update_liinfo[0]] = float.Parse(update_liinfo[1]);
+                    updateInfos[versions[0]] = versions[1];
+                    zipSizeList[lineInfo[0]] = float.Parse(lineInfo[1]);
                 }
             }
             string startVersion = cacheResourceVersion != null ? cacheResourceVersion.ToString() : localResourceVersion.ToString();
