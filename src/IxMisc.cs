@@ -23,12 +23,12 @@ public class IxMisc
         {
             return false;
         }
-        bool bWDE = false;
+        bool bWasDisabled = false;
         // TestPlanesAABB reads kCld.bounds, and a disabled collider reports empty bounds, so the
         // collider is enabled for the test and restored on both return paths.
         if (!kCld.enabled)
         {
-            bWDE = true;
+            bWasDisabled = true;
             kCld.enabled = true;
         }
         // A null object, a missing collider or bounds outside all six planes give false; touching
@@ -36,13 +36,13 @@ public class IxMisc
         Plane[] arrPlanes = GeometryUtility.CalculateFrustumPlanes(kCamera);
         if (GeometryUtility.TestPlanesAABB(arrPlanes, kCld.bounds))
         {
-            if (bWDE)
+            if (bWasDisabled)
             {
                 kCld.enabled = false;
             }
             return true;
         }
-        if (bWDE)
+        if (bWasDisabled)
         {
             kCld.enabled = false;
         }
@@ -220,7 +220,7 @@ public class IxMisc
     {
         Matrix4x4 kMat = Matrix4x4.zero;
 
-        float fH = h * Mathf.PI / 180;
+        float fH = h * Mathf.Deg2Rad;
         float fU = v * s * Mathf.Cos(fH);
         float fW = v * s * Mathf.Sin(fH);
 
@@ -240,7 +240,7 @@ public class IxMisc
     }
 
     /// <summary>
-    /// A null strStrOldShaderName replaces every renderer's shader. Renderer.material instantiates
+    /// A null strOldShaderName replaces every renderer's shader. Renderer.material instantiates
     /// a per-renderer copy, so shared materials are left untouched, and only the first material
     /// slot is changed.
     /// </summary>
@@ -574,41 +574,41 @@ public class IxMisc
     {
         vec3Ext = Vector3.zero;
         vec3Center = Vector3.zero;
-        Vector3 vec3LocalScale = kCld.gameObject.transform.lossyScale;
+        Vector3 vec3LossyScale = kCld.gameObject.transform.lossyScale;
 
-        BoxCollider kBldCld = kCld as BoxCollider;
+        BoxCollider kBoxCld = kCld as BoxCollider;
         if (ignoreScale)
         {
-            vec3LocalScale.x = vec3LocalScale.y = vec3LocalScale.z = 1f;
+            vec3LossyScale.x = vec3LossyScale.y = vec3LossyScale.z = 1f;
         }
-        if (kBldCld != null)
+        if (kBoxCld != null)
         {
-            vec3Ext.x = kBldCld.size.x * 0.5f * vec3LocalScale.x;
-            vec3Ext.y = kBldCld.size.y * 0.5f * vec3LocalScale.y;
-            vec3Ext.z = kBldCld.size.z * 0.5f * vec3LocalScale.z;
-            vec3Center.x = kBldCld.center.x * vec3LocalScale.x;
-            vec3Center.y = kBldCld.center.y * vec3LocalScale.y;
-            vec3Center.z = kBldCld.center.z * vec3LocalScale.z;
+            vec3Ext.x = kBoxCld.size.x * 0.5f * vec3LossyScale.x;
+            vec3Ext.y = kBoxCld.size.y * 0.5f * vec3LossyScale.y;
+            vec3Ext.z = kBoxCld.size.z * 0.5f * vec3LossyScale.z;
+            vec3Center.x = kBoxCld.center.x * vec3LossyScale.x;
+            vec3Center.y = kBoxCld.center.y * vec3LossyScale.y;
+            vec3Center.z = kBoxCld.center.z * vec3LossyScale.z;
         }
-        SphereCollider kShphereCld = kCld as SphereCollider;
-        if (kShphereCld != null)
+        SphereCollider kSphereCld = kCld as SphereCollider;
+        if (kSphereCld != null)
         {
-            vec3Ext.x = kShphereCld.radius * vec3LocalScale.x;
-            vec3Ext.y = kShphereCld.radius * vec3LocalScale.y;
-            vec3Ext.z = kShphereCld.radius * vec3LocalScale.z;
-            vec3Center.x = kShphereCld.center.x * vec3LocalScale.x;
-            vec3Center.y = kShphereCld.center.y * vec3LocalScale.y;
-            vec3Center.z = kShphereCld.center.z * vec3LocalScale.z;
+            vec3Ext.x = kSphereCld.radius * vec3LossyScale.x;
+            vec3Ext.y = kSphereCld.radius * vec3LossyScale.y;
+            vec3Ext.z = kSphereCld.radius * vec3LossyScale.z;
+            vec3Center.x = kSphereCld.center.x * vec3LossyScale.x;
+            vec3Center.y = kSphereCld.center.y * vec3LossyScale.y;
+            vec3Center.z = kSphereCld.center.z * vec3LossyScale.z;
         }
         CapsuleCollider kCapsuleCld = kCld as CapsuleCollider;
         if (kCapsuleCld != null)
         {
-            vec3Ext.x = kCapsuleCld.radius * vec3LocalScale.x;
-            vec3Ext.y = kCapsuleCld.height * 0.5f * vec3LocalScale.y;
-            vec3Ext.z = kCapsuleCld.radius * vec3LocalScale.z;
-            vec3Center.x = kCapsuleCld.center.x * vec3LocalScale.x;
-            vec3Center.y = kCapsuleCld.center.y * vec3LocalScale.y;
-            vec3Center.z = kCapsuleCld.center.z * vec3LocalScale.z;
+            vec3Ext.x = kCapsuleCld.radius * vec3LossyScale.x;
+            vec3Ext.y = kCapsuleCld.height * 0.5f * vec3LossyScale.y;
+            vec3Ext.z = kCapsuleCld.radius * vec3LossyScale.z;
+            vec3Center.x = kCapsuleCld.center.x * vec3LossyScale.x;
+            vec3Center.y = kCapsuleCld.center.y * vec3LossyScale.y;
+            vec3Center.z = kCapsuleCld.center.z * vec3LossyScale.z;
         }
     }
 
@@ -625,7 +625,6 @@ public class IxMisc
     /// </summary>
     public static Vector3 GetCircleRandomWalkalePoint(Vector3 vec3Center, float fRadius)
     {
-        int i;
         int iSceneWalkableMask = 1 << LayerMask.NameToLayer("SceneWalkable");
         int iNormalMask = 1 << NavMesh.GetAreaFromName("Default");
         Vector3 vec3SelectRandDir = Vector3.left;
@@ -642,7 +641,7 @@ public class IxMisc
         RaycastHit kHit;
         NavMeshHit kNavMeshHit;
 
-        for (i = 0; i < 12; ++i)
+        for (int i = 0; i < 12; ++i)
         {
             vec3RandomWalkableSrc = vec3Center + vec3SelectRandDir * fRadius;
             vec3RandomWalkableDest = vec3RandomWalkableSrc + Vector3.up * 1000f;
