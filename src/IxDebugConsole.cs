@@ -55,10 +55,10 @@ public class IxDebugConsole : MonoBehaviour
     public static void Initialize()
     {
         // 添加“调试信息”节点
-        GameObject debugConsole0 = Instantiate(Resources.Load("_DebugConsole")) as GameObject;
+        GameObject debugConsole = Instantiate(Resources.Load("_DebugConsole")) as GameObject;
         // The console survives scene loads, so the log keeps growing across scenes.
-        DontDestroyOnLoad(debugConsole0);
-        debugConsole0.AddComponent<IxDebugConsole>();
+        DontDestroyOnLoad(debugConsole);
+        debugConsole.AddComponent<IxDebugConsole>();
     }
 
     //--------------------------

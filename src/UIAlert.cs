@@ -70,7 +70,7 @@ public class UIAlert : MonoBehaviour
     /// <summary>
     /// 回调函数的参数
     /// </summary>
-    protected object margs;
+    protected object mArgs;
 
     /// <summary>
     /// Button listeners are added once, here. Each button needs a Button and a child Text, because
@@ -134,7 +134,7 @@ public class UIAlert : MonoBehaviour
         contentText.text = msg;
 
         mCloseHandler = closeHandler;
-        margs = args;
+        mArgs = args;
         mButtons = buttons;
 
         mModel = model;
@@ -185,7 +185,7 @@ public class UIAlert : MonoBehaviour
         {
             // flag is OK or CANCEL, depending on which button was clicked. args is the object
             // passed to Alert, null by default.
-            mCloseHandler(buttonFlag, margs);
+            mCloseHandler(buttonFlag, mArgs);
         }
     }
 
